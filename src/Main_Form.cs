@@ -33,8 +33,12 @@ namespace HID_CardReader_Monitor
             //Port, Device ID And Protocol
             //------------------------------
             foreach (string Port_Name in SerialPort.GetPortNames())
-                if (Global_Functions.Get_Fixed_Port_Name(Port_Name) != "")
-                    Port_Name_Combo.Items.Add(Global_Functions.Get_Fixed_Port_Name(Port_Name));
+            {
+                string Fixed_Port_Name = Global_Functions.Get_Fixed_Port_Name(Port_Name);
+
+                if (Fixed_Port_Name != "")
+                    Port_Name_Combo.Items.Add(Fixed_Port_Name);
+            }
 
             Add_Control(new Label(), 10, 13, 80, "Port");
             Add_Control(Port_Name_Combo, 100, 10, 180, null);
