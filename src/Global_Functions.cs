@@ -7,11 +7,12 @@ namespace HID_CardReader_Monitor
         public static string Get_Current_Time_As_String()
         {
             string Result = "";
+            DateTime Now = DateTime.Now;
 
-            Result += DateTime.Now.Hour.ToString("00") + ":";
-            Result += DateTime.Now.Minute.ToString("00") + ":";
-            Result += DateTime.Now.Second.ToString("00") + ":";
-            Result += DateTime.Now.Millisecond.ToString("000");
+            Result += Now.Hour.ToString("00") + ":";
+            Result += Now.Minute.ToString("00") + ":";
+            Result += Now.Second.ToString("00") + ":";
+            Result += Now.Millisecond.ToString("000");
 
             return Result;
         }
