@@ -61,7 +61,7 @@ namespace HID_CardReader_Monitor
                         // Each output byte takes two input characters; a non-hex character yields
                         // 0xFF from HexToNibble and is merged in unchecked.
                         Converted_Result = (byte)(HexToNibble(Incoming_Data_Buffer[i++]) << 4);
-                        Converted_Result |= (byte)HexToNibble(Incoming_Data_Buffer[i++]);
+                        Converted_Result |= HexToNibble(Incoming_Data_Buffer[i++]);
                         Binary_Result_List.Add(Converted_Result);
                     }
 
@@ -96,10 +96,10 @@ namespace HID_CardReader_Monitor
         /// </summary>
         private byte HexToNibble(byte Nibble)
         {
-            if ((Nibble >= (byte)('0')) && (Nibble <= (byte)('9')))
+            if ((Nibble >= '0') && (Nibble <= '9'))
                 return (byte)(Nibble & 0xF);
 
-            if ((Nibble >= (byte)('A') && (Nibble <= (byte)('F'))) || ((Nibble >= (byte)('a')) && (Nibble <= (byte)('f'))))
+            if ((Nibble >= 'A' && (Nibble <= 'F')) || ((Nibble >= 'a') && (Nibble <= 'f')))
                 return (byte)((Nibble - 7) & 0xF);
 
             return 0xFF;  //error
@@ -114,7 +114,7 @@ namespace HID_CardReader_Monitor
             Nibble &= 0xF;
             Nibble |= (byte)'0';
 
-            if (Nibble > (byte)'9')
+            if (Nibble > '9')
                 Nibble += 7;
 
             return Nibble;
